@@ -170,20 +170,20 @@ public class StoryTestInk : MonoBehaviour
     {
 
         // Sets the typing delay in seconds from text length, e.g. 25 characters gives 3 and 100
-        // gives 6. Lengths 21, 31, 61 and up to 1 fall in no range and keep the previous value.
+        // gives 6. Lengths up to 1 fall in no range and keep the previous value.
         if (length> 1 && length <= 20)
         {
             timer = 2;
         }
-        else if (length > 21 && length <= 30)
+        else if (length > 20 && length <= 30)
         {
             timer = 3;
         }
-        else if (length > 31 && length <= 60 )
+        else if (length > 30 && length <= 60 )
         {
             timer = 4;
         }
-        else if (length > 61 && length <= 90)
+        else if (length > 60 && length <= 90)
         {
             timer = 5;
         }
@@ -517,7 +517,7 @@ public class StoryTestInk : MonoBehaviour
                 index = 8;
                 break;
             case "Case J":
-                index = 8;
+                index = 9;
                 break;
         }
         return index;
