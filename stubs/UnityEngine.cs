@@ -180,7 +180,7 @@ namespace UnityEngine
     public static class Resources
     {
         // The host's Resources folder; a PNG there is a Sprite named after its file.
-        public static string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object, new() =>
             File.Exists(Path.Combine(folder, path + ".png")) ? new T { name = Path.GetFileName(path) } : null;
