@@ -136,6 +136,8 @@ public class ContactController : MonoBehaviour
             }
             else
             {
+                stories.Clear();
+                conversationNames.Clear();
                 // A saved "Tutorial" case means the Supervisor has already started. Without one,
                 // this is the first visit.
                 if (jsonConversation.supervisor.Any(x => x.Case.Equals("Tutorial")))
@@ -218,7 +220,10 @@ public class ContactController : MonoBehaviour
                 else
                 {
                     Debug.Log("Iniciar tutorial");
-                    stories.Add(endingsE[0]);
+                    if (jsonConversation.Lenguage == 0)
+                        stories.Add(endingsE[0]);
+                    else
+                        stories.Add(endingsS[0]);
                     conversationNames.Add("Tutorial");
                     FindObjectOfType<JsonHelper>().InsertSuperConversation("Tutorial", currentDay);
                 }
@@ -227,13 +232,14 @@ public class ContactController : MonoBehaviour
         catch (System.Exception e)
         {
             Debug.LogWarning(e.Message);
-            if (!name.Equals("Supervisor"))
+            // Only a missing contact entry is fixed by retrying; any other failure would recur.
+            if (!name.Equals("Supervisor") && !jsonConversation.conversations.Any(conver => conver.name == name))
             {
                 // The new conversation already holds currentDay, so on the retry the lookup finds
                 // it and no second day is inserted.
                 FindObjectOfType<JsonHelper>().InsertNewConversation(this.gameObject.name, currentDay);
+                CheckDays();
             }
-            CheckDays();
         }
     }
 

@@ -83,14 +83,14 @@ public class StoryTestInk : MonoBehaviour
                 {
                     //aqui definira la conversación dependiendo de las opciones tomadas por el jugador
                     Choices = FindObjectOfType<JsonHelper>().GetSuperChoices(item.Case,item.Day);
-                    // Every entry starts its own coroutine, all driving the same story field; the
-                    // last assigned story is the one that runs.
+                    // A finished entry replays in full at once; only an entry for today plays live.
                     story = new Story(inksJson[CaseIndex(item.Case)].text);
                     StartCoroutine(ReLoadMessages());
                 }
-                else
+                else if (item.Day == Day)
                 {
                     //Cargara mensajes especificos segun sea el caso
+                    Choices = new List<int>();
                     story = new Story(inksJson[CaseIndex(item.Case)].text);
                     StartCoroutine(LoadMessage());
                 }

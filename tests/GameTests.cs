@@ -157,11 +157,18 @@ public class GameTests
     [Fact]
     public void SupervisorPlaysAStoryForEachSavedCase()
     {
-        Start(SaveOn(5, good: false, cases: CaseAOnDay5));
+        // Case A's talk waits for its day.
+        Start(SaveOn(4, good: false, cases: CaseAOnDay5));
+        Play("Continue", "Supervisor");
+        Assert.DoesNotContain("Case A did not end well.", Seen);
+        Assert.Contains("Back", Labels);
+        // A case with no ending here is skipped, and the talk saves its own picks alone.
+        Start(SaveOn(5, good: false, cases: CaseAOnDay5 + ",{\"Case\":\"Case B\",\"Day\":9}"));
         Play("Continue", "Supervisor");
         Assert.Contains("Welcome to the help line.", Seen);
         Assert.Contains("Learn from it and keep going.", Seen);
-        Assert.True(Saved.supervisor.Last().Finish);
+        Assert.True(Saved.supervisor[1].Finish);
+        Assert.Empty(Saved.supervisor[1].Choises);
     }
 
     [Fact]
@@ -254,6 +261,10 @@ public class GameTests
         Play("Continue", "Case A");
         Assert.Contains("Alguien me siguió anoche.", Seen);
         Play("Cuéntame", "Back", "Supervisor");
+        Assert.Contains("Bienvenido a la línea de ayuda.", Seen);
+        // The first visit's Tutorial too.
+        Start("{\"Lenguage\":1,\"supervisor\":[],\"conversations\":[{\"name\":\"Case A\",\"days\":[{\"Day\":1}]}],\"Day\":1}");
+        Play("Continue", "Supervisor");
         Assert.Contains("Bienvenido a la línea de ayuda.", Seen);
     }
 
