@@ -75,9 +75,8 @@ public class ContactController : MonoBehaviour
             // ones.
             if (FindObjectOfType<JsonHelper>().GetJsonConversation().Lenguage == 0)
             {
-                // This assigns the list object, not a copy, so the Add below appends to storyE
-                // itself.
-                stories = storyE;
+                // A copy, so the Add below leaves storyE itself unchanged.
+                stories = new List<TextAsset>(storyE);
                 // True when the contact's saved ending is still good and its saved day count minus
                 // one equals this count. For example, 4 story files and 5 saved days give true.
                 if (FindObjectOfType<JsonHelper>().SendGoodEnding(this.gameObject.name, storyE.Count))
@@ -87,8 +86,8 @@ public class ContactController : MonoBehaviour
             }
             else
             {
-                stories = storyS;
-                if (FindObjectOfType<JsonHelper>().SendGoodEnding(this.gameObject.name, storyE.Count))
+                stories = new List<TextAsset>(storyS);
+                if (FindObjectOfType<JsonHelper>().SendGoodEnding(this.gameObject.name, storyS.Count))
                 {
                     stories.Add(endingsS[0]);
                 }

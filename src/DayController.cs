@@ -264,9 +264,9 @@ public class DayController : MonoBehaviour
     {
         foreach (var item in ConversationList)
         {
-            if (!FindObjectOfType<JsonHelper>().CheckDay(this.name,GetCurrentDay))
+            if (!FindObjectOfType<JsonHelper>().CheckDay(item.ConversationName,GetCurrentDay))
             {
-                FindObjectOfType<JsonHelper>().InsertNewDay(this.name,GetCurrentDay);
+                FindObjectOfType<JsonHelper>().InsertNewDay(item.ConversationName,GetCurrentDay);
             }
         }
     }
