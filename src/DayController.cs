@@ -236,8 +236,7 @@ public class DayController : MonoBehaviour
         
         if (canChangeDay)
         {
-            Conversations aux = new Conversations();
-            aux = FindObjectOfType<JsonHelper>().GetJsonConversation();
+            Conversations aux = FindObjectOfType<JsonHelper>().GetJsonConversation();
             aux.Day++;
             
             //Una vez finalizado el caso actualizo el día

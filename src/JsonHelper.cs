@@ -93,8 +93,7 @@ public class JsonHelper : MonoBehaviour
     public List<int> GetDaysChoices(string name, int day)
     {
         List<int> choices = new List<int>();
-        Conversations conversations = new Conversations();
-        conversations = GetJsonConversation();
+        Conversations conversations = GetJsonConversation();
 
         foreach (var item in conversations.conversations)
         {
@@ -152,8 +151,7 @@ public class JsonHelper : MonoBehaviour
     public bool CheckDay(string name, int day)
     {
         bool hasDay = false;
-        Conversations conversations = new Conversations();
-        conversations = GetJsonConversation();
+        Conversations conversations = GetJsonConversation();
 
         foreach (var item in conversations.conversations)
         {
@@ -187,8 +185,7 @@ public class JsonHelper : MonoBehaviour
     /// </summary>
     public void SaveDays(string name, int day, List<int> choices)
     {
-        Conversations jsonConversation = new Conversations();
-        jsonConversation = GetJsonConversation();
+        Conversations jsonConversation = GetJsonConversation();
 
         foreach (var conver in jsonConversation.conversations)
         {
@@ -220,8 +217,6 @@ public class JsonHelper : MonoBehaviour
 
     public bool HasSaveChoices(string name, int day)
     {
-        Conversations conversations = new Conversations();
-
         bool hasChoices = false;
 
         foreach (var item in GetJsonConversation().conversations)
@@ -351,7 +346,6 @@ public class JsonHelper : MonoBehaviour
 
     public int GetCurrentDay()
     {
-        Conversations jsonFile = new Conversations();
         return GetJsonConversation().Day;
     }
 

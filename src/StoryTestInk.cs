@@ -257,10 +257,10 @@ public class StoryTestInk : MonoBehaviour
             {
                 imagePreviewer.SetActive(true);
                 // The click shows the previewer and puts the same sprite into its second image.
-                imagePreviewer.GetComponentsInChildren<Image>()[1].GetComponent<Image>().sprite = sp;
+                imagePreviewer.GetComponentsInChildren<Image>()[1].sprite = sp;
             });
             
-            container.GetComponentsInChildren<Image>()[1].GetComponent<Image>().sprite = sp;
+            container.GetComponentsInChildren<Image>()[1].sprite = sp;
         }
         else
         {
