@@ -8,7 +8,7 @@ public class ContainerController : MonoBehaviour
     [Header("Texto para mostrar")]
     public TextMeshProUGUI frontText;
 
-    public void SetTextConteiner(string text)
+    public void SetTextContainer(string text)
     {
 
         // Both fields get the same string: one sets the size, the other displays the text.

@@ -74,19 +74,19 @@ public class DayController : MonoBehaviour
     {
         if (orderConversation.Count > 0)
         {
-            bool needInsert = false;
+            bool isListed = false;
             foreach (var item in orderConversation)
             {
                 if (item.Equals(name))
                 {
-                    needInsert = true;
+                    isListed = true;
                     break;
                 }
             }
 
             // Remove before insert, otherwise the name would appear twice and the contact would be
             // drawn twice.
-            if (needInsert)
+            if (isListed)
             {
                 orderConversation.Remove(name);
                 orderConversation.Insert(0,name);
@@ -220,15 +220,15 @@ public class DayController : MonoBehaviour
         // front so its indicator shows.
         bool canChangeDay = true;
 
-        foreach (var conversations in dayConversations)
+        foreach (var conversationName in dayConversations)
         {
             // Find returns null if a day conversation is not listed in ConversationList, and the
             // next line would then throw.
-            ConversationsChecks conversationChecksIndex =
-                ConversationList.Find((x) => x.ConversationName.Equals(conversations));
-            if (conversationChecksIndex.Finish.Equals(false))
+            ConversationsChecks conversationCheck =
+                ConversationList.Find((x) => x.ConversationName.Equals(conversationName));
+            if (conversationCheck.Finish.Equals(false))
             {
-                ReOrderContacts(conversations);
+                ReOrderContacts(conversationName);
                 canChangeDay = false;
                 break;
             }
@@ -236,11 +236,11 @@ public class DayController : MonoBehaviour
         
         if (canChangeDay)
         {
-            Conversations aux = FindObjectOfType<JsonHelper>().GetJsonConversation();
-            aux.Day++;
+            Conversations jsonConversation = FindObjectOfType<JsonHelper>().GetJsonConversation();
+            jsonConversation.Day++;
             
             //Una vez finalizado el caso actualizo el día
-            FindObjectOfType<JsonHelper>().Save(aux);
+            FindObjectOfType<JsonHelper>().Save(jsonConversation);
             
             // endAlpha is only set on the last scripted days, so here the saved day is advanced
             // and the closing scene loads instead of another day.

@@ -99,11 +99,11 @@ public class JsonHelper : MonoBehaviour
         {
             if (item.name.Equals(name))
             {
-                foreach (var item2 in item.days)
+                foreach (var dayItem in item.days)
                 {
-                    if (item2.Day.Equals(day))
+                    if (dayItem.Day.Equals(day))
                     {
-                        choices = item2.Choises;
+                        choices = dayItem.Choises;
                         break;
                     }
                 }
@@ -125,7 +125,7 @@ public class JsonHelper : MonoBehaviour
     public bool SendGoodEnding(string name, int length)
     {
 
-        bool haveGoodEndigs = false;
+        bool hasGoodEnding = false;
         Conversations jsonConversation = GetJsonConversation();
 
         if (this.HasGoodEnding(name))
@@ -137,12 +137,12 @@ public class JsonHelper : MonoBehaviour
                     //Resta por la descripción del caso
                     if (item.days.Count() - 1 == length)
                     {
-                        haveGoodEndigs = true;
+                        hasGoodEnding = true;
                     }
                 }
             }
         }
-        return haveGoodEndigs;
+        return hasGoodEnding;
     }
 
     /// <summary>
@@ -157,9 +157,9 @@ public class JsonHelper : MonoBehaviour
         {
             if (item.name.Equals(name))
             {
-                foreach (var item2 in item.days)
+                foreach (var dayItem in item.days)
                 {
-                    if (item2.Day.Equals(day))
+                    if (dayItem.Day.Equals(day))
                     {
                         hasDay = true;
                     }
@@ -223,12 +223,12 @@ public class JsonHelper : MonoBehaviour
         {
             if (item.name.Equals(name))
             {
-                foreach (var item2 in item.days)
+                foreach (var dayItem in item.days)
                 {
-                    if (item2.Day.Equals(day))
+                    if (dayItem.Day.Equals(day))
                     {
                         //Si los hay regresa true
-                        if (item2.Choises.Count > 0)
+                        if (dayItem.Choises.Count > 0)
                         {
                             hasChoices = true;
                             break;
@@ -411,8 +411,8 @@ public class JsonHelper : MonoBehaviour
         if (!File.Exists(path))
         {
             Debug.Log("No exite archivo, creando");
-            Conversations converstation = new Conversations();
-            string json = JsonUtility.ToJson(converstation);
+            Conversations conversations = new Conversations();
+            string json = JsonUtility.ToJson(conversations);
             using (StreamWriter sw = new StreamWriter(new FileStream(path, FileMode.Create)))
             {
                 sw.Write(json);

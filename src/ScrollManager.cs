@@ -15,7 +15,7 @@ public class ScrollManager : MonoBehaviour
 
     public float TiempoDeIteraciones = 0.01f;
 
-    public void Scrollchart()
+    public void ScrollChat()
     {
         StartCoroutine(ScrollDownSmooth());
     }
@@ -30,7 +30,7 @@ public class ScrollManager : MonoBehaviour
             actualScroll.verticalScrollbar.value = Mathf.Lerp(actualScroll.verticalScrollbar.value, 0, 0.1f);
         }
     }
-    public void ScrollToBotton()
+    public void ScrollToBottom()
     {
         actualScroll.verticalNormalizedPosition = 0f;
     }

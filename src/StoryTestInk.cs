@@ -71,12 +71,12 @@ public class StoryTestInk : MonoBehaviour
     {
         Day = FindObjectOfType<JsonHelper>().GetCurrentDay();
 
-        Conversations aux = FindObjectOfType<JsonHelper>().GetJsonConversation();
+        Conversations jsonConversation = FindObjectOfType<JsonHelper>().GetJsonConversation();
         // Each Supervisor entry picks its story through CaseIndex, while other contacts use the
         // day position as the story index.
         if (conversationName.Equals("Supervisor"))
         {
-            foreach (var item in aux.supervisor)
+            foreach (var item in jsonConversation.supervisor)
             {
                 //Aqui revisa si ya termino la conversación
                 if (FindObjectOfType<JsonHelper>().FinishedConversation(item.Case,item.Day))
@@ -162,7 +162,7 @@ public class StoryTestInk : MonoBehaviour
     {
         SetTimer(conversationText.Length);
         GameObject auxContainer = isPlayer ? Instantiate(DinamicContainerPlayer) : Instantiate(DinamicContainer);
-        auxContainer.GetComponent<ContainerController>().SetTextConteiner(conversationText);
+        auxContainer.GetComponent<ContainerController>().SetTextContainer(conversationText);
         auxContainer.transform.SetParent(GameObject.Find("Content").transform, false);
     }
 
@@ -235,9 +235,9 @@ public class StoryTestInk : MonoBehaviour
     //Esta función creara el aviso de desconectado del recortero
     private void SetDisconnectContainer(string content)
     {
-        GameObject auxPlayer = Instantiate(disconenctContainer);
-        auxPlayer.GetComponentsInChildren<TextMeshProUGUI>()[0].text = content.Trim();
-        auxPlayer.transform.SetParent(GameObject.Find("Content").transform, false);
+        GameObject disconnectNotice = Instantiate(disconenctContainer);
+        disconnectNotice.GetComponentsInChildren<TextMeshProUGUI>()[0].text = content.Trim();
+        disconnectNotice.transform.SetParent(GameObject.Find("Content").transform, false);
     }
     
     //Esta función creara los contenedores de imagenes y stickers
@@ -294,7 +294,7 @@ public class StoryTestInk : MonoBehaviour
         {
             // Stopping every coroutine also ends the other replays or scroll started here.
             StopAllCoroutines();
-            FindObjectOfType<ScrollManager>().ScrollToBotton();
+            FindObjectOfType<ScrollManager>().ScrollToBottom();
             FindObjectOfType<DayController>().FinishConversation(conversationName);
             back.SetActive(true);
         }
@@ -386,7 +386,7 @@ public class StoryTestInk : MonoBehaviour
             //Esta función hara la instanciación de los mensajes en el contenedor de contenido
             SelectContainer(story.currentTags[0], text);
             //Esta función hara el scroll hasta fondo
-            FindObjectOfType<ScrollManager>().Scrollchart();
+            FindObjectOfType<ScrollManager>().ScrollChat();
 
             //Esta pausa sera el tiempo de espera en segundos para cargar el siguiente mensaje
             yield return new WaitForSeconds(timer);
@@ -445,7 +445,7 @@ public class StoryTestInk : MonoBehaviour
         }
     }
 
-    private void SelecetStoryChoice(Choice choice, int ChoiceLength)
+    private void SelectStoryChoice(Choice choice, int ChoiceLength)
     {
         // Single options are not recorded, keeping the saved list aligned with how replay reads
         // it.
@@ -477,7 +477,7 @@ public class StoryTestInk : MonoBehaviour
         // Buttons are destroyed before the next chunk so the old options never remain with the new
         // ones.
         ClearOptionButtons();
-        SelecetStoryChoice(choice, ChoiceLength);
+        SelectStoryChoice(choice, ChoiceLength);
         optionMenu.SetActive(false);
     }
     
